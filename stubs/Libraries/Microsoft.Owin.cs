@@ -22,12 +22,9 @@ namespace Microsoft.Owin
   {
     public OwinContext(IDictionary<string, object> environment)
     {
-      Environment = environment;
       Request = new OwinRequest(environment);
       Response = new OwinResponse(environment);
     }
-
-    public IDictionary<string, object> Environment { get; }
 
     public OwinRequest Request { get; }
 

@@ -9,13 +9,11 @@ using Owin;
 
 namespace Ninject
 {
+  /// <summary>
+  /// A kernel as the OWIN hook, the resolver and ToMethod take it.
+  /// </summary>
   public interface IKernel
   {
-    BindingBuilder<T> Bind<T>();
-
-    T Get<T>();
-
-    object Get(Type service);
   }
 
   /// <summary>
@@ -38,18 +36,13 @@ namespace Ninject
 
     public T Get<T>()
     {
-      return (T)Get(typeof(T));
-    }
-
-    public object Get(Type service)
-    {
       object instance;
-      if (TryGet(service, out instance))
+      if (TryGet(typeof(T), out instance))
       {
-        return instance;
+        return (T)instance;
       }
 
-      throw new ActivationException("No binding is available for " + service + ", and it can't be constructed.");
+      throw new ActivationException("No binding is available for " + typeof(T) + ", and it can't be constructed.");
     }
 
     internal object Construct(Type implementation)
