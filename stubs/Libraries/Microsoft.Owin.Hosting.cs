@@ -38,7 +38,7 @@ namespace Microsoft.Owin.Hosting
             return;
           }
 
-          var serving = Task.Run(() => ServeAsync(app, context));
+          _ = Task.Run(() => ServeAsync(app, context));
         }
       });
       return listener;
