@@ -73,13 +73,11 @@ namespace Microsoft.Owin
 
     public int StatusCode
     {
-      get { return (int)_environment["owin.ResponseStatusCode"]; }
       set { _environment["owin.ResponseStatusCode"] = value; }
     }
 
     public string ReasonPhrase
     {
-      get { return (string)_environment["owin.ResponseReasonPhrase"]; }
       set { _environment["owin.ResponseReasonPhrase"] = value; }
     }
 

@@ -42,7 +42,7 @@ namespace Ninject
         return (T)instance;
       }
 
-      throw new ActivationException("No binding is available for " + typeof(T) + ", and it can't be constructed.");
+      throw new InvalidOperationException("No binding is available for " + typeof(T) + ", and it can't be constructed.");
     }
 
     internal object Construct(Type implementation)
@@ -53,7 +53,7 @@ namespace Ninject
         return instance;
       }
 
-      throw new ActivationException(implementation + " can't be constructed.");
+      throw new InvalidOperationException(implementation + " can't be constructed.");
     }
 
     internal bool TryGet(Type service, out object instance)
@@ -129,13 +129,6 @@ namespace Ninject
     public void ToConstant(T value)
     {
       _kernel.Bind(typeof(T), () => value);
-    }
-  }
-
-  public class ActivationException : Exception
-  {
-    public ActivationException(string message) : base(message)
-    {
     }
   }
 }
