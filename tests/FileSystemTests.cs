@@ -1,7 +1,10 @@
 using System.IO;
 using System.Net;
+using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using Sitecore.PackageManagementService.Web.ActionResults;
 using Xunit;
 
 namespace Tests
@@ -88,6 +91,11 @@ namespace Tests
       await _service.AssertDownloadAsync("api/download/hotfixes/platforms/9.1.0/1.10", "Platform 1.10.0", "hotfix 1.10");
       await _service.AssertDownloadAsync("api/download/hotfixes/modules/SXA/1.8.0/1.0", "SXA 1.0.0", "sxa hotfix");
       await _service.AssertDownloadAsync("api/download/hotfixes/platform/9.1.0/1.2?api-version=2.0", "Platform 1.2.0", "hotfix 1.2");
+
+      // The download result disposes the boxed stream once it has sent it.
+      var box = new MemoryStream(new byte[] { 1 });
+      await new OkFileDownloadResult(new HttpRequestMessage(), box, "application/octet-stream", "box").ExecuteAsync(CancellationToken.None);
+      Assert.False(box.CanRead);
     }
 
     [Fact]

@@ -11,7 +11,7 @@ namespace Sitecore.PackageManagementService.Web.ActionResults
 {
     /// <summary>
     /// Sends a stream as an attachment download with the given content type and file name. The
-    /// caller keeps ownership of FileStream, which this class never disposes.
+    /// class takes ownership of FileStream and disposes it once it has been copied.
     /// </summary>
     public class OkFileDownloadResult : IHttpActionResult
     {
@@ -41,7 +41,10 @@ namespace Sitecore.PackageManagementService.Web.ActionResults
 
             // The copy starts at FileStream's current position, so a stream that has already been
             // read sends only the rest of its bytes.
-            await FileStream.CopyToAsync(responseStream);
+            using (FileStream)
+            {
+                await FileStream.CopyToAsync(responseStream);
+            }
 
             // Rewinding is needed after the copy, or StreamContent would start at the end and send
             // an empty body.
