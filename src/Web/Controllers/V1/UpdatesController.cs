@@ -8,7 +8,6 @@ using Sitecore.PackageManagementService.Abstractions.Services;
 using Sitecore.PackageManagementService.Abstractions.Versions;
 using Sitecore.PackageManagementService.Web.Models;
 using Sitecore.PackageManagementService.Web.Models.Extensions;
-using IPackageInfo = Sitecore.PackageManagementService.Abstractions.Packages.PackageInfo;
 
 namespace Sitecore.PackageManagementService.Web.Controllers.V1
 {

@@ -46,15 +46,15 @@ namespace Sitecore.PackageManagementService.Web.Controllers.V2
         {
             var v = PackageVersionInfo.Parse(packageVersion);
 
-            var package = await _packageService.GetHotfixesAsync(packageName, v);
+            var packages = await _packageService.GetHotfixesAsync(packageName, v);
 
             // A null result becomes 200 with an empty list, while the single-package actions
             // return 404.
-            if (package == null)
+            if (packages == null)
                 return Ok(Enumerable.Empty<Models.Package>());
 
             // Select is lazy, so the projection runs only when the response is serialized.
-            return Ok(package.Select(x => x.ToPackageModel()));
+            return Ok(packages.Select(x => x.ToPackageModel()));
         }
 
         [HttpGet, Route("{packageName}/{sitecoreVersion}/{packageVersion}")]
